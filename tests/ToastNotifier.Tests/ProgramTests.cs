@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Dalrotia.ToastNotifier;
 using Xunit;
 
 namespace Dalrotia.ToastNotifier.Tests
