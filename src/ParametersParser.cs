@@ -249,10 +249,10 @@ namespace Dalrotia.ToastNotifier
         {
             // the raw text parameter key does not match the 
             // given key
-            if (pair.Key != key.Value)
+            if (!string.Equals(pair.Key, key.Value, StringComparison.OrdinalIgnoreCase))
             {
-                // The comparison is an ordinal, case-sensitive string equality. "/path" does not
-                // match "/PATH", and "/AppID" does not match "/APPID".
+                // The comparison ignores case, so "/AppID" matches "/APPID" as in the
+                // documented examples.
                 return false;
             }
 
@@ -432,6 +432,12 @@ namespace Dalrotia.ToastNotifier
                 return ParseError.CREATE_SHORTCUT_DESCRIPTION_ARGUMENT_MISSING;
             }
 
+            // a command given twice is a parse error
+            if (IsSet(ParameterKey.CREATE_SHORTCUT))
+            {
+                return ParseError.COMMON_PARSE_ERROR;
+            }
+
             // Values are stored only after all four tokens have matched, so a failed command
             // leaves the dictionary unchanged.
             parameters.Add(ParameterKey.CREATE_SHORTCUT, htParameter);
@@ -487,6 +493,12 @@ namespace Dalrotia.ToastNotifier
                 return ParseError.SEND_MESSAGE_MESSAGE_ARGUMENT_MISSING;
             }
 
+            // a command given twice is a parse error
+            if (IsSet(ParameterKey.SEND_MESSAGE))
+            {
+                return ParseError.COMMON_PARSE_ERROR;
+            }
+
             // Storing happens only after all three tokens have matched.
             parameters.Add(ParameterKey.SEND_MESSAGE, smParameter);
             parameters.Add(ParameterKey.SEND_MESSAGE_APPID, aParameter);
@@ -536,6 +548,12 @@ namespace Dalrotia.ToastNotifier
             if (!aParameter.TryParse(ParameterKey.SET_APP_ID_APPID))
             {
                 return ParseError.SET_APP_ID_APPID_ARGUMENT_MISSING;
+            }
+
+            // a command given twice is a parse error
+            if (IsSet(ParameterKey.SET_APP_ID))
+            {
+                return ParseError.COMMON_PARSE_ERROR;
             }
 
             // These are stored under the SET_APP_ID keys, which are separate dictionary entries

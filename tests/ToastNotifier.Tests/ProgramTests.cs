@@ -35,7 +35,7 @@ namespace Dalrotia.ToastNotifier.Tests
         {
             string link = Path.Combine(folder, "Toast.lnk");
             File.WriteAllLines(link, new[] { "TargetPath=t", "System.AppUserModel.ID=old", "Description=d" });
-            Assert.Equal(0, Run("/SetAppID", "/PATH=" + link, "/APPID=new"));
+            Assert.Equal(0, Run("/SetAppID", "/PATH=" + link, "/AppID=new"));
             string[] lines = File.ReadAllLines(link);
             Assert.Equal(new[] { "Description=d", "System.AppUserModel.ID=new", "TargetPath=t" }, lines.OrderBy(line => line));
         }
@@ -52,13 +52,12 @@ namespace Dalrotia.ToastNotifier.Tests
         [Theory]
         [InlineData(ParseError.CREATE_SHORTCUT_TARGET_ARGUMENT_MISSING, "/CreateShortCut", "/PATH=p", "/TARGET=t", "/DESCRIPTION=d")]
         [InlineData(ParseError.CREATE_SHORTCUT_PATH_ARGUMENT_MISSING, "/CreateShortCut", "/TARGET=t", "/DESCRIPTION=d", "/PATH=p")]
-        [InlineData(ParseError.CREATE_SHORTCUT_DESCRIPTION_ARGUMENT_MISSING, "/CreateShortCut", "/TARGET=t", "/PATH=p", "/Description=d")]
+        [InlineData(ParseError.CREATE_SHORTCUT_DESCRIPTION_ARGUMENT_MISSING, "/CreateShortCut", "/TARGET=t", "/PATH=p", "/NAME=d")]
         [InlineData(ParseError.SET_APP_ID_APPID_ARGUMENT_MISSING, "/SetAppID", "/PATH=p", "/MESSAGE=m")]
         [InlineData(ParseError.SET_APP_ID_PATH_ARGUMENT_MISSING, "/SetAppID", "/APPID=a", "/PATH=p")]
         [InlineData(ParseError.SEND_MESSAGE_MESSAGE_ARGUMENT_MISSING, "/SendMessage", "/APPID=a", "/PATH=m")]
         [InlineData(ParseError.SEND_MESSAGE_APPID_ARGUMENT_MISSING, "/SendMessage", "/MESSAGE=m", "/APPID=a")]
         [InlineData(ParseError.COMMON_PARSE_ERROR)]
-        [InlineData(ParseError.COMMON_PARSE_ERROR, "/sendmessage", "/APPID=a", "/MESSAGE=m")]
         [InlineData(ParseError.COMMON_PARSE_ERROR, "/CreateShortCut", "/TARGET=t", "/PATH=p")]
         public void ParseErrorsAreTheExitCode(ParseError error, params string[] args)
         {
