@@ -403,8 +403,8 @@ namespace Dalrotia.ToastNotifier
             }
 
             // try to parse the CreateShortcut part
-            Parameter htParameter = new Parameter(inputParameters[position]);
-            if (!htParameter.TryParse(ParameterKey.CREATE_SHORTCUT))
+            Parameter csParameter = new Parameter(inputParameters[position]);
+            if (!csParameter.TryParse(ParameterKey.CREATE_SHORTCUT))
             {
                 return ParseError.PARSE_SKIPPED;
             }
@@ -440,7 +440,7 @@ namespace Dalrotia.ToastNotifier
 
             // Values are stored only after all four tokens have matched, so a failed command
             // leaves the dictionary unchanged.
-            parameters.Add(ParameterKey.CREATE_SHORTCUT, htParameter);
+            parameters.Add(ParameterKey.CREATE_SHORTCUT, csParameter);
             parameters.Add(ParameterKey.CREATE_SHORTCUT_TARGET, tgParameter);
             parameters.Add(ParameterKey.CREATE_SHORTCUT_PATH, pParameter);
             parameters.Add(ParameterKey.CREATE_SHORTCUT_DESCRIPTION, dParameter);
